@@ -7,6 +7,7 @@ namespace EvlaLio.Client.Components
     /// Renders the privacy policy as a fixed list of raw HTML fragments, one markup frame per
     /// entry.
     /// </summary>
+    [Route("/about")]
     public class AppPrivacyNotice : ComponentBase
     {
         /// <summary>

@@ -9,6 +9,7 @@ namespace EvlaLio.Client.Components
     /// <summary>
     /// Shows the closed-market heading, followed by staff-configured text.
     /// </summary>
+    [Route("/closed")]
     public class ClosedMessage : ComponentBase
     {
         [Inject] private IMealplanService MealplanService { get; set; }

@@ -9,6 +9,7 @@ namespace EvlaLio.Client.Components
     /// <summary>
     /// Renders the staff-configured welcome text from setting "MK_INDEX".
     /// </summary>
+    [Route("/")]
     public class HomeScreenWelcome : ComponentBase
     {
         [Inject] private IMealplanService MealplanService { get; set; }

@@ -6,8 +6,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
-using Toolbelt.Blazor.SpeechSynthesis;
-using Toolbelt.Blazor.SpeechRecognition;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.AspNetCore.Components.Web;
 using System.Net.Http;
@@ -22,13 +20,7 @@ using EvlaLio.Client.Components;
 using EvlaLio.Client.Services;
 using EvlaLio.Client.Interfaces;
 using EvlaLio.Client.Views.Shared;
-using BbTsClientCore.Interfaces;
-using BbTsClientCore.Services;
-using BbtSdk = BbTsClientCore.Client.Blackbaud_SKY;
-using BbtSdkExt = BbTsClientCore.Client.Blackbaud_SKY_Extension;
 using Models.Database;
-using Models.Api;
-using Models.Composite;
 
 namespace EvlaLio.Client.Views.Shared
 {

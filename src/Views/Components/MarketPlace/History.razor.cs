@@ -14,9 +14,11 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
+using Action = System.Action;
 
 namespace EvlaLio.Client.Views.Components.MarketPlace
 {
+    [Route("/marketplace/history")]
     public class History : ComponentBase
     {
         private const string SkeletonRow =

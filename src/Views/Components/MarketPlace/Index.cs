@@ -15,6 +15,7 @@ namespace EvlaLio.Client.Views.Components.MarketPlace
     /// OnInitializedAsync redirects away before any claims are read if the system is down or the
     /// user is not signed in.
     /// </summary>
+    [Route("/marketplace")]
     public class Index : ComponentBase
     {
         private List<TermWithMealplan> mealplans = new();

@@ -1,0 +1,9 @@
+using Models.API;
+
+namespace EvlaLio.Client.Callbacks;
+
+public class OrderHistoryChangedEventArgs : EventArgs
+{
+    public bool WasInCache { get; set; }
+    public List<PurchasedPlanResponse> termWithMealplans { get; set; } = new();
+}

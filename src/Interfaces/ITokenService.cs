@@ -1,0 +1,8 @@
+using System.Security.Claims;
+
+namespace EvlaLio.Client.Interfaces;
+
+public interface ITokenService
+{
+    Task<IEnumerable<Claim>> GetClaims();
+}
