@@ -56,7 +56,7 @@ public class BuzzApiService : IBuzzApiService
         {
             var body = new
             {
-                username = "",
+                username = username,
                 password = "",
                 treasServerAuth = "sync",
                 treas_https = "info",
