@@ -1,0 +1,43 @@
+using Bunit;
+using EvlaLio.Stubs.Server;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace EvlaLio.Client.Tests;
+
+/// <summary>
+/// The stand-in server hosted in the test process, and a bUnit "browser" whose services are joined
+/// as Program.cs joins them, on an HttpClient that talks to that server.
+/// </summary>
+public sealed class Site : IDisposable
+{
+    public WebApplicationFactory<MarketState> Server { get; } = new();
+    public BunitContext Browser { get; } = new();
+    public HttpClient Client { get; }
+    public MarketState State => Server.Services.GetRequiredService<MarketState>();
+    public string Uri => Browser.Services.GetRequiredService<NavigationManager>().Uri;
+
+    public Site(string? username = "gburdell3")
+    {
+        BunitContext.DefaultWaitTimeout = TimeSpan.FromSeconds(10);
+        Client = Server.CreateClient();
+        Program.AddServices(Browser.Services, Client.BaseAddress!.ToString());
+        Browser.Services.AddSingleton(Client);
+        Browser.JSInterop.Mode = JSRuntimeMode.Loose;
+        // The seed's deadlines are real dates; keep them ahead of the clock.
+        foreach (var term in State.Terms)
+        {
+            term.CancelBy = DateTime.Now.AddDays(30);
+            term.SwapBy = DateTime.Now.AddDays(20);
+        }
+        if (username != null)
+            Client.GetAsync("/api/auth/login?username=" + username).GetAwaiter().GetResult();
+    }
+
+    public void Dispose()
+    {
+        Browser.Dispose();
+        Server.Dispose();
+    }
+}
