@@ -1,3 +1,5 @@
+using BlazorApplicationInsights.Interfaces;
+using BlazorApplicationInsights.Models;
 using Bunit;
 using EvlaLio.Stubs.Server;
 using Microsoft.AspNetCore.Components;
@@ -17,6 +19,8 @@ public sealed class Site : IDisposable
     public HttpClient Client { get; }
     public MarketState State => Server.Services.GetRequiredService<MarketState>();
     public string Uri => Browser.Services.GetRequiredService<NavigationManager>().Uri;
+    public SeedUser User(string username) => State.FindUser(username)!;
+    public void Open(string address) => Browser.Services.GetRequiredService<NavigationManager>().NavigateTo(address);
 
     public Site(string? username = "gburdell3")
     {
@@ -39,5 +43,31 @@ public sealed class Site : IDisposable
     {
         Browser.Dispose();
         Server.Dispose();
+    }
+}
+
+/// <summary>Records the telemetry events a component tracks.</summary>
+public class RecordedTelemetry : IApplicationInsights
+{
+    public List<string> Names { get; } = new();
+
+    public Task TrackEvent(EventTelemetry @event)
+    {
+        Names.Add(@event.Name);
+        return Task.CompletedTask;
+    }
+
+    public Task Flush() => Task.CompletedTask;
+}
+
+/// <summary>Holds every request back until it is opened.</summary>
+public class Gate : DelegatingHandler
+{
+    public TaskCompletionSource Opened { get; } = new();
+
+    protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+    {
+        await Opened.Task;
+        return await base.SendAsync(request, cancellationToken);
     }
 }
