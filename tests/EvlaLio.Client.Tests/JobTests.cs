@@ -1,5 +1,4 @@
 using System.Text.Json;
-using BlazorApplicationInsights.Interfaces;
 using Bunit;
 using EvlaLio.Client.Components;
 using EvlaLio.Client.Interfaces;
@@ -94,9 +93,8 @@ public class JobTests
     public void J07_HistoryShowsThePurchaseItsConfirmationAndSupport()
     {
         using var site = new Site();
-        site.State.Buy(site.User("gburdell3"), "202702", 2);
         site.Open("/marketplace/history?id=1");
-        var cut = site.Browser.Render<History>();
+        var cut = site.HistoryAfterBuying();
         cut.WaitForAssertion(() => Assert.Contains("15 Meals a Week", cut.Markup));
         Assert.Contains("0000000001", cut.Markup);
         Assert.False(cut.Find("div.alert-success").HasAttribute("hidden"));
@@ -110,17 +108,14 @@ public class JobTests
     public void J08_CancelRefundsThePurchase()
     {
         using var site = new Site();
-        var telemetry = new RecordedTelemetry();
-        site.Browser.Services.AddSingleton<IApplicationInsights>(telemetry);
-        site.State.Buy(site.User("gburdell3"), "202702", 2);
-        var cut = site.Browser.Render<History>();
+        var cut = site.HistoryAfterBuying();
 
         cut.WaitForElement("#btn_cancel_1").Click();
         cut.Find("#confirm-cancellation .btn-primary").Click();
 
         cut.WaitForAssertion(() => Assert.Contains("This plan has been refunded.", cut.Markup));
         Assert.Contains("action cancelled", cut.Markup);
-        Assert.Equal(new[] { "Cancelled" }, telemetry.Names);
+        Assert.Equal(new[] { "Cancelled" }, site.Telemetry.Names);
         Assert.NotNull(site.State.Purchases.Single().RemoveDateTime);
     }
 
@@ -128,17 +123,14 @@ public class JobTests
     public void J09_SwapNamesTheOptionAndSwaps()
     {
         using var site = new Site();
-        var telemetry = new RecordedTelemetry();
-        site.Browser.Services.AddSingleton<IApplicationInsights>(telemetry);
-        site.State.Buy(site.User("gburdell3"), "202702", 2);
-        var cut = site.Browser.Render<History>();
+        var cut = site.HistoryAfterBuying();
 
         cut.WaitForElement("#btn_swap_1").Click();
         cut.WaitForAssertion(() => Assert.Contains("This plan can be swapped for Block 150", cut.Find("#confirm-swap").TextContent));
         cut.Find("#confirm-swap .btn-primary").Click();
 
         cut.WaitForAssertion(() => Assert.Contains("action swapped", cut.Markup));
-        Assert.Equal(new[] { "Swapped" }, telemetry.Names);
+        Assert.Equal(new[] { "Swapped" }, site.Telemetry.Names);
         Assert.Equal(3, site.State.Purchases.Single().MealplanID);
     }
 

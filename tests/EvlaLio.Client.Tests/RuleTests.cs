@@ -1,6 +1,5 @@
 using System.Net.Http.Json;
 using System.Text.Json;
-using BlazorApplicationInsights.Interfaces;
 using Bunit;
 using EvlaLio.Client.Callbacks;
 using EvlaLio.Client.Components;
@@ -137,10 +136,7 @@ public class RuleTests
     public void SaveChangesActsOnlyAfterCancelMe()
     {
         using var site = new Site();
-        var telemetry = new RecordedTelemetry();
-        site.Browser.Services.AddSingleton<IApplicationInsights>(telemetry);
-        site.State.Buy(site.User("gburdell3"), "202702", 2);
-        var cut = site.Browser.Render<History>();
+        var cut = site.HistoryAfterBuying();
         cut.WaitForElement("#btn_cancel_1");
 
         cut.Find("#confirm-cancellation .btn-primary").Click();
@@ -148,24 +144,21 @@ public class RuleTests
         cut.Find("#confirm-cancellation .btn-primary").Click();
 
         cut.WaitForAssertion(() => Assert.Contains("action cancelled", cut.Markup));
-        Assert.Equal(new[] { "Cancelled" }, telemetry.Names);
+        Assert.Equal(new[] { "Cancelled" }, site.Telemetry.Names);
     }
 
     [Fact]
     public void ARefusedCancelIsReportedAndTrackedAsAnError()
     {
         using var site = new Site();
-        var telemetry = new RecordedTelemetry();
-        site.Browser.Services.AddSingleton<IApplicationInsights>(telemetry);
-        site.State.Buy(site.User("gburdell3"), "202702", 2);
-        var cut = site.Browser.Render<History>();
+        var cut = site.HistoryAfterBuying();
         cut.WaitForElement("#btn_cancel_1").Click();
         site.State.Terms[0].CancelBy = DateTime.Now.AddDays(-1);
 
         cut.Find("#confirm-cancellation .btn-primary").Click();
 
         cut.WaitForAssertion(() => Assert.Contains("error cancelling action.", cut.Markup));
-        Assert.Equal(new[] { "Cancelled", "ERROR - Cancelled" }, telemetry.Names);
+        Assert.Equal(new[] { "Cancelled", "ERROR - Cancelled" }, site.Telemetry.Names);
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 using BlazorApplicationInsights.Interfaces;
 using BlazorApplicationInsights.Models;
 using Bunit;
+using EvlaLio.Client.Views.Components.MarketPlace;
 using EvlaLio.Stubs.Server;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -17,10 +18,18 @@ public sealed class Site : IDisposable
     public WebApplicationFactory<MarketState> Server { get; } = new();
     public BunitContext Browser { get; } = new();
     public HttpClient Client { get; }
+    public RecordedTelemetry Telemetry { get; } = new();
     public MarketState State => Server.Services.GetRequiredService<MarketState>();
     public string Uri => Browser.Services.GetRequiredService<NavigationManager>().Uri;
     public SeedUser User(string username) => State.FindUser(username)!;
     public void Open(string address) => Browser.Services.GetRequiredService<NavigationManager>().NavigateTo(address);
+
+    /// <summary>The history page after gburdell3 bought "15 Meals a Week" (action 1) for Spring 2027.</summary>
+    public IRenderedComponent<History> HistoryAfterBuying()
+    {
+        State.Buy(User("gburdell3"), "202702", 2);
+        return Browser.Render<History>();
+    }
 
     public Site(string? username = "gburdell3")
     {
@@ -28,6 +37,7 @@ public sealed class Site : IDisposable
         Client = Server.CreateClient();
         Program.AddServices(Browser.Services, Client.BaseAddress!.ToString());
         Browser.Services.AddSingleton(Client);
+        Browser.Services.AddSingleton<IApplicationInsights>(Telemetry);
         Browser.JSInterop.Mode = JSRuntimeMode.Loose;
         // The seed's deadlines are real dates; keep them ahead of the clock.
         foreach (var term in State.Terms)
