@@ -105,6 +105,26 @@ public class JobTests
     }
 
     [Fact]
+    public void J07_APurchaseWithoutATermShowsWithoutTheTerm()
+    {
+        using var site = new Site();
+        site.State.Buy(site.User("gburdell3"), "202702", 2);
+        var cached = site.State.History(site.User("gburdell3"));
+        cached[0].Term = null!;
+        site.Browser.JSInterop.Setup<string>("localStorage.getItem", "order-history").SetResult(JsonSerializer.Serialize(cached));
+        var gate = new Gate { Path = "/api/MarketPlace/PurchasedPlans" };
+        var client = site.Server.CreateDefaultClient(gate);
+        client.DefaultRequestHeaders.Add("Cookie", "user=gburdell3");
+        site.Browser.Services.AddSingleton(client);
+
+        var cut = site.Browser.Render<History>();
+        cut.WaitForAssertion(() => Assert.Contains("15 Meals a Week", cut.Markup));
+        Assert.DoesNotContain("(Spring 2027)", cut.Markup);
+        gate.Opened.SetResult();
+        cut.WaitForAssertion(() => Assert.Contains("(Spring 2027)", cut.Markup));
+    }
+
+    [Fact]
     public void J08_CancelRefundsThePurchase()
     {
         using var site = new Site();

@@ -70,14 +70,16 @@ public class RecordedTelemetry : IApplicationInsights
     public Task Flush() => Task.CompletedTask;
 }
 
-/// <summary>Holds every request back until it is opened.</summary>
+/// <summary>Holds every request back, or only those to Path, until it is opened.</summary>
 public class Gate : DelegatingHandler
 {
     public TaskCompletionSource Opened { get; } = new();
+    public string? Path { get; init; }
 
     protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
     {
-        await Opened.Task;
+        if (Path == null || request.RequestUri!.AbsolutePath == Path)
+            await Opened.Task;
         return await base.SendAsync(request, cancellationToken);
     }
 }

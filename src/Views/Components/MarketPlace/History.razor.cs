@@ -187,11 +187,10 @@ namespace EvlaLio.Client.Views.Components.MarketPlace
             builder.AddContent(26, action?.Mealplan.Name);
             builder.AddContent(27, " ");
             builder.OpenElement(28, "span");
-            // Hides the term suffix when there is no term. The name is still read through
-            // action?.Term.TermName on the next lines, which depends on Term being set.
+            // Hides the term suffix when there is no term.
             builder.AddAttribute(29, "hidden", action?.Term == null);
             builder.AddContent(30, "(");
-            builder.AddContent(31, action?.Term.TermName);
+            builder.AddContent(31, action?.Term?.TermName);
             builder.AddContent(32, ")");
             builder.CloseElement();
             builder.CloseElement();
@@ -447,7 +446,7 @@ namespace EvlaLio.Client.Views.Components.MarketPlace
 
                 // Term names are distinct and sorted descending as strings, so "Spring" sorts
                 // before "Fall". A null list keeps the previous terms.
-                terms = actions?.Select(x => x.Term.TermName).Distinct().OrderByDescending(x => x).ToList() ?? terms;
+                terms = actions?.Select(x => x.Term?.TermName).Distinct().OrderByDescending(x => x).ToList() ?? terms;
 
                 isLoading = false;
                 // The success banner shows only when the page was opened with a nonzero numeric
