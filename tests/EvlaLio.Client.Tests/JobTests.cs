@@ -176,6 +176,7 @@ public class JobTests
             Assert.Contains("/logout", menu.Markup);
         }
         Assert.Contains("/about", phone.Markup);
+        Assert.Equal("nav-link", phone.Find("a[href='/logout']").ParentElement!.ClassName);
     }
 
     [Fact]

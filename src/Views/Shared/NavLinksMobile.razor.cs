@@ -81,9 +81,8 @@ namespace EvlaLio.Client.Views.Shared
             {
                 AddExternalLink(builder, 50, helpLink.Value, helpLink.DisplayName);
             }
-            // The d-none d-sm-block classes hide this Logout item below the small breakpoint.
             // Sequence 60 must stay above the last external-link block, which ends at 56.
-            builder.AddMarkupContent(60, "<li class=\"nav-link d-none d-sm-block\"><a href=\"/logout\">Logout</a></li>\r\n        ");
+            builder.AddMarkupContent(60, "<li class=\"nav-link\"><a href=\"/logout\">Logout</a></li>\r\n        ");
             // Sequence 61 follows Logout. It would need renumbering if the Logout item ever took
             // more than one frame.
             builder.AddMarkupContent(61, "<li class=\"nav-link\" data-toggle=\"collapse\" data-target=\".navbar-collapse.show\"><a href=\"/about\">About</a></li>");
