@@ -14,7 +14,7 @@ public class SecureStorageService : ISecureStorageService
     }
 
     /// <summary>
-    /// A missing key yields default(T), so reference types come back null.
+    /// A missing key or a stored null value yields default(T), so reference types come back null.
     /// </summary>
     public async Task<T> GetItemAsync<T>(string key)
     {
@@ -24,10 +24,10 @@ public class SecureStorageService : ISecureStorageService
         // localStorage.getItem returns null for a missing key, which the check below relies on.
         var rawValue = await _jsRuntime.InvokeAsync<string>($"localStorage.getItem", new object?[] { key });
 
-        if (rawValue == null)
+        // A stored empty string is a stored null value (see SetItemAsync).
+        if (string.IsNullOrEmpty(rawValue))
             return default(T);
 
-        // A stored empty string is not null and makes Deserialize throw.
         return JsonSerializer.Deserialize<T>(rawValue);
     }
 
@@ -54,7 +54,6 @@ public class SecureStorageService : ISecureStorageService
             rawValue = JsonSerializer.Serialize(value);
 #nullable disable
 
-        // An empty string here is read back by GetItemAsync as non-null and fails to deserialize.
         await _jsRuntime.InvokeVoidAsync("localStorage.setItem", new object?[] { key, rawValue ?? "" });
     }
 

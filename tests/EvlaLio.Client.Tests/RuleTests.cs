@@ -99,6 +99,18 @@ public class RuleTests
     }
 
     [Fact]
+    public async Task AStoredNullReadsBackAsNull()
+    {
+        using var site = new Site(null);
+        var storage = site.Browser.Services.GetRequiredService<ISecureStorageService>();
+        await storage.SetItemAsync<List<int>>("order-history", null!);
+        var stored = (string)site.Browser.JSInterop.VerifyInvoke("localStorage.setItem").Arguments[1]!;
+        site.Browser.JSInterop.Setup<string>("localStorage.getItem", "order-history").SetResult(stored);
+
+        Assert.Null(await storage.GetItemAsync<List<int>>("order-history"));
+    }
+
+    [Fact]
     public async Task OrderHistoryCallsBackAgainOnlyWhenTheServerDiffersFromTheCache()
     {
         using var site = new Site();
