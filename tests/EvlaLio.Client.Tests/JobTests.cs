@@ -45,12 +45,12 @@ public class JobTests
     {
         using var site = new Site();
         var cut = site.Browser.Render<AvailiablePlans>();
-        cut.WaitForElement("#plan_202702_2").Change(true);
+        cut.Act("#plan_202702_2", e => e.Change(true));
         Assert.True(cut.Find("#btn_purchase").HasAttribute("disabled"));
-        cut.Find("#agreement").Change(true);
+        cut.Act("#agreement", e => e.Change(true));
         cut.WaitForAssertion(() => Assert.False(cut.Find("#btn_purchase").HasAttribute("disabled")));
 
-        cut.Find("#btn_purchase").Click();
+        cut.Act("#btn_purchase", e => e.Click());
 
         cut.WaitForAssertion(() => Assert.EndsWith("/marketplace/history?id=1", site.Uri));
         Assert.Equal(2, site.State.Purchases.Single().MealplanID);
@@ -99,9 +99,12 @@ public class JobTests
         Assert.Contains("0000000001", cut.Markup);
         Assert.False(cut.Find("div.alert-success").HasAttribute("hidden"));
 
-        cut.Find("#btn_help_1").Click();
-
-        Assert.Equal("https://support.example/help", site.Uri);
+        // The help link loads beside the history, so the button may answer only once it has come.
+        Assert.True(SpinWait.SpinUntil(() =>
+        {
+            cut.Act("#btn_help_1", e => e.Click());
+            return site.Uri == "https://support.example/help";
+        }, BunitContext.DefaultWaitTimeout));
     }
 
     [Fact]
@@ -130,8 +133,8 @@ public class JobTests
         using var site = new Site();
         var cut = site.HistoryAfterBuying();
 
-        cut.WaitForElement("#btn_cancel_1").Click();
-        cut.Find("#confirm-cancellation .btn-primary").Click();
+        cut.Act("#btn_cancel_1", e => e.Click());
+        cut.Act("#confirm-cancellation .btn-primary", e => e.Click());
 
         cut.WaitForAssertion(() => Assert.Contains("This plan has been refunded.", cut.Markup));
         Assert.Contains("action cancelled", cut.Markup);
@@ -145,9 +148,9 @@ public class JobTests
         using var site = new Site();
         var cut = site.HistoryAfterBuying();
 
-        cut.WaitForElement("#btn_swap_1").Click();
+        cut.Act("#btn_swap_1", e => e.Click());
         cut.WaitForAssertion(() => Assert.Contains("This plan can be swapped for Block 150", cut.Find("#confirm-swap").TextContent));
-        cut.Find("#confirm-swap .btn-primary").Click();
+        cut.Act("#confirm-swap .btn-primary", e => e.Click());
 
         cut.WaitForAssertion(() => Assert.Contains("action swapped", cut.Markup));
         Assert.Equal(new[] { "Swapped" }, site.Telemetry.Names);

@@ -7,6 +7,7 @@ using EvlaLio.Client.Interfaces;
 using EvlaLio.Client.Views.Components.MarketPlace;
 using EvlaLio.Client.Views.Shared;
 using EvlaLio.Stubs.Server;
+using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using MarketIndex = EvlaLio.Client.Views.Components.MarketPlace.Index;
@@ -49,16 +50,25 @@ public class RuleTests
     [Fact]
     public void PagesRedirectClosedBeforeUnavailableBeforeSignedOut()
     {
-        using var site = new Site(null);
-        site.Browser.Render<MarketIndex>().WaitForAssertion(() => Assert.EndsWith("/login", site.Uri));
-        site.Open("/");
-        site.Browser.Render<History>().WaitForAssertion(() => Assert.EndsWith("/login", site.Uri));
+        // A site of its own for each case, so that no page of the case before redirects late.
+        string RedirectOf<TPage>(Action<MarketState> change) where TPage : IComponent
+        {
+            using var site = new Site(null);
+            change(site.State);
+            var page = site.Browser.Render<TPage>();
+            page.WaitForState(() => !site.Uri.EndsWith("localhost/"));
+            return site.Uri;
+        }
+        void Offline(MarketState state) => state.Statuses["mealplan-db"] = "Offline";
 
-        site.State.Statuses["mealplan-db"] = "Offline";
-        site.Browser.Render<History>().WaitForAssertion(() => Assert.EndsWith("/system-unavailable", site.Uri));
-
-        site.State.Settings.Single(s => s.Code == "IS_MARKETPLACE_CLOSED").Value = "true";
-        site.Browser.Render<History>().WaitForAssertion(() => Assert.EndsWith("/closed", site.Uri));
+        Assert.EndsWith("/login", RedirectOf<MarketIndex>(state => { }));
+        Assert.EndsWith("/login", RedirectOf<History>(state => { }));
+        Assert.EndsWith("/system-unavailable", RedirectOf<History>(Offline));
+        Assert.EndsWith("/closed", RedirectOf<History>(state =>
+        {
+            Offline(state);
+            state.Settings.Single(s => s.Code == "IS_MARKETPLACE_CLOSED").Value = "true";
+        }));
     }
 
     [Fact]
@@ -151,9 +161,9 @@ public class RuleTests
         var cut = site.HistoryAfterBuying();
         cut.WaitForElement("#btn_cancel_1");
 
-        cut.Find("#confirm-cancellation .btn-primary").Click();
-        cut.Find("#btn_cancel_1").Click();
-        cut.Find("#confirm-cancellation .btn-primary").Click();
+        cut.Act("#confirm-cancellation .btn-primary", e => e.Click());
+        cut.Act("#btn_cancel_1", e => e.Click());
+        cut.Act("#confirm-cancellation .btn-primary", e => e.Click());
 
         cut.WaitForAssertion(() => Assert.Contains("action cancelled", cut.Markup));
         Assert.Equal(new[] { "Cancelled" }, site.Telemetry.Names);
@@ -164,10 +174,10 @@ public class RuleTests
     {
         using var site = new Site();
         var cut = site.HistoryAfterBuying();
-        cut.WaitForElement("#btn_cancel_1").Click();
+        cut.Act("#btn_cancel_1", e => e.Click());
         site.State.Terms[0].CancelBy = DateTime.Now.AddDays(-1);
 
-        cut.Find("#confirm-cancellation .btn-primary").Click();
+        cut.Act("#confirm-cancellation .btn-primary", e => e.Click());
 
         cut.WaitForAssertion(() => Assert.Contains("error cancelling action.", cut.Markup));
         Assert.Equal(new[] { "Cancelled", "ERROR - Cancelled" }, site.Telemetry.Names);
@@ -178,12 +188,12 @@ public class RuleTests
     {
         using var site = new Site();
         var cut = site.Browser.Render<AvailiablePlans>();
-        cut.WaitForElement("#plan_202702_2").Change(true);
-        cut.Find("#agreement").Change(true);
+        cut.Act("#plan_202702_2", e => e.Change(true));
+        cut.Act("#agreement", e => e.Change(true));
         cut.WaitForAssertion(() => Assert.False(cut.Find("#btn_purchase").HasAttribute("disabled")));
         site.State.Terms[0].Mealplans.RemoveAll(m => m.ID == 2);
 
-        cut.Find("#btn_purchase").Click();
+        cut.Act("#btn_purchase", e => e.Click());
 
         cut.WaitForAssertion(() => Assert.Contains("Unknown meal plan 2 for Spring 2027.", cut.Markup));
         Assert.EndsWith("/", site.Uri);
@@ -207,7 +217,13 @@ public class RuleTests
     public void ImpersonationWarningStaysHiddenWithoutTheClaim()
     {
         using var site = new Site();
+        var gate = new Gate();
+        var client = site.Server.CreateDefaultClient(gate);
+        client.DefaultRequestHeaders.Add("Cookie", "user=gburdell3");
+        site.Browser.Services.AddSingleton(client);
         var cut = site.Browser.Render<ImpersonationWarning>();
+        // Held back past the first render, the claims bring a second one.
+        gate.Opened.SetResult();
         cut.WaitForState(() => cut.RenderCount > 1);
         Assert.True(cut.Find("div.alert-danger").HasAttribute("hidden"));
     }

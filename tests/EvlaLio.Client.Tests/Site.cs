@@ -1,4 +1,5 @@
 using BlazorApplicationInsights.Interfaces;
+using AngleSharp.Dom;
 using BlazorApplicationInsights.Models;
 using Bunit;
 using EvlaLio.Client.Views.Components.MarketPlace;
@@ -81,5 +82,19 @@ public class Gate : DelegatingHandler
         if (Path == null || request.RequestUri!.AbsolutePath == Path)
             await Opened.Task;
         return await base.SendAsync(request, cancellationToken);
+    }
+}
+
+/// <summary>The steps a user takes on a rendered component.</summary>
+public static class Steps
+{
+    /// <summary>
+    /// Waits for the element, then finds and acts on it on the renderer's dispatcher, so that a
+    /// server answer being rendered meanwhile finishes first and the element's handlers are current.
+    /// </summary>
+    public static void Act<T>(this IRenderedComponent<T> cut, string selector, Action<IElement> act) where T : IComponent
+    {
+        cut.WaitForElement(selector);
+        cut.InvokeAsync(() => act(cut.Find(selector))).GetAwaiter().GetResult();
     }
 }
