@@ -115,10 +115,7 @@ public class JobTests
         var cached = site.State.History(site.User("gburdell3"));
         cached[0].Term = null!;
         site.Browser.JSInterop.Setup<string>("localStorage.getItem", "order-history").SetResult(JsonSerializer.Serialize(cached));
-        var gate = new Gate { Path = "/api/MarketPlace/PurchasedPlans" };
-        var client = site.Server.CreateDefaultClient(gate);
-        client.DefaultRequestHeaders.Add("Cookie", "user=gburdell3");
-        site.Browser.Services.AddSingleton(client);
+        var gate = site.Behind(new Gate { Path = "/api/MarketPlace/PurchasedPlans" });
 
         var cut = site.Browser.Render<History>();
         cut.WaitForAssertion(() => Assert.Contains("15 Meals a Week", cut.Markup));
@@ -232,8 +229,7 @@ public class JobTests
         var earlierVisit = JsonSerializer.Serialize(site.State.Plans());
         site.State.Terms.RemoveAll(t => t.TermCode == "202705");
         site.Browser.JSInterop.Setup<string>("localStorage.getItem", "available-mealplans").SetResult(earlierVisit);
-        var gate = new Gate();
-        site.Browser.Services.AddSingleton(site.Server.CreateDefaultClient(gate));
+        var gate = site.Behind(new Gate());
 
         var cut = site.Browser.Render<AvailiablePlans>();
         cut.WaitForAssertion(() => Assert.Contains("Summer 2027", cut.Markup));

@@ -217,10 +217,7 @@ public class RuleTests
     public void ImpersonationWarningStaysHiddenWithoutTheClaim()
     {
         using var site = new Site();
-        var gate = new Gate();
-        var client = site.Server.CreateDefaultClient(gate);
-        client.DefaultRequestHeaders.Add("Cookie", "user=gburdell3");
-        site.Browser.Services.AddSingleton(client);
+        var gate = site.Behind(new Gate());
         var cut = site.Browser.Render<ImpersonationWarning>();
         // Held back past the first render, the claims bring a second one.
         gate.Opened.SetResult();

@@ -16,6 +16,7 @@ namespace EvlaLio.Client.Tests;
 /// </summary>
 public sealed class Site : IDisposable
 {
+    private readonly string? username;
     public WebApplicationFactory<MarketState> Server { get; } = new();
     public BunitContext Browser { get; } = new();
     public HttpClient Client { get; }
@@ -32,8 +33,19 @@ public sealed class Site : IDisposable
         return Browser.Render<History>();
     }
 
+    /// <summary>Serves the browser through the gate instead, signed in as the same user.</summary>
+    public Gate Behind(Gate gate)
+    {
+        var client = Server.CreateDefaultClient(gate);
+        if (username != null)
+            client.DefaultRequestHeaders.Add("Cookie", "user=" + username);
+        Browser.Services.AddSingleton(client);
+        return gate;
+    }
+
     public Site(string? username = "gburdell3")
     {
+        this.username = username;
         BunitContext.DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         Client = Server.CreateClient();
         Program.AddServices(Browser.Services, Client.BaseAddress!.ToString());
