@@ -51,10 +51,9 @@ namespace EvlaLio.Client.Components
             {
                 // Only the presence of this claim matters; the parameters are overwritten from the
                 // token claims.
-                var displayNameClaim = claims?.FirstOrDefault(c => c.Type == "isImpersonating");
-                if (displayNameClaim != null)
+                var impersonatingClaim = claims?.FirstOrDefault(c => c.Type == "isImpersonating");
+                if (impersonatingClaim != null)
                 {
-                    var display = displayNameClaim.Value;
                     // A missing GTID or displayName claim shows as empty text instead of failing.
                     GTID = claims?.FirstOrDefault(c => c.Type == "GTID")?.Value ?? "";
                     DisplayName = claims?.FirstOrDefault(c => c.Type == "displayName")?.Value ?? "";
