@@ -27,7 +27,7 @@ public partial class BalanceDashboard
     private string _facStaffDiningBalance = "0";
     private List<TransactStoredValueAccount> transactStoredValueAccounts;
 
-    public event EventHandler<TransactSVABalanceChangedEventArgs> TransactSVCBalanceChangedEvent;
+    public event EventHandler<TransactSVABalanceChangedEventArgs> TransactSVABalanceChangedEvent;
     public event EventHandler<TransactBoardPlanBalanceChangedEventArgs> TransactBoardPlanBalanceChangedEvent;
 
     /// <summary>
@@ -47,10 +47,10 @@ public partial class BalanceDashboard
             NavigationManager.NavigateTo("/login");
             return;
         }
-        TransactSVCBalanceChangedEvent += UpdateTransactPlanBalances;
+        TransactSVABalanceChangedEvent += UpdateTransactPlanBalances;
         // The handler is attached before the fetch, so a balance raised during the call is not
         // missed.
-        await TransactService.GetStoredAccountBalancesFromCache(TransactSVCBalanceChangedEvent);
+        await TransactService.GetStoredAccountBalancesFromCache(TransactSVABalanceChangedEvent);
         TransactBoardPlanBalanceChangedEvent += UpdateBoardPlanBalance;
         await TransactService.GetBoardBalancesFromCache(TransactBoardPlanBalanceChangedEvent);
     }
@@ -70,11 +70,11 @@ public partial class BalanceDashboard
                 // instead, so "no account" and "no data" read differently.
                 _diningDollarsBalance = e.transactStoredValueAccounts?.Any(acct => acct.TypeId.Equals(331)) != true ? "0" : e.transactStoredValueAccounts?.FirstOrDefault(acct => acct.TypeId.Equals(331))?.Balance.ToString() ?? "0";
                 _lorneDorFundsBalance = e.transactStoredValueAccounts?.Any(acct => acct.TypeId.Equals(11)) != true ? "0" : e.transactStoredValueAccounts?.FirstOrDefault(acct => acct.TypeId.Equals(11))?.Balance.ToString() ?? "0";
-                var facculty_staff = e.transactStoredValueAccounts?.Any(acct => acct.TypeId.Equals(92)) != true ? "0" : e.transactStoredValueAccounts?.FirstOrDefault(acct => acct.TypeId.Equals(92))?.Balance.ToString() ?? "0";
-                var facculty_staff2 = e.transactStoredValueAccounts?.Any(acct => acct.TypeId.Equals(482)) != true ? "0" : e.transactStoredValueAccounts?.FirstOrDefault(acct => acct.TypeId.Equals(482))?.Balance.ToString() ?? "0";
+                var facultyStaffBalance = e.transactStoredValueAccounts?.Any(acct => acct.TypeId.Equals(92)) != true ? "0" : e.transactStoredValueAccounts?.FirstOrDefault(acct => acct.TypeId.Equals(92))?.Balance.ToString() ?? "0";
+                var facultyStaffBonusBalance = e.transactStoredValueAccounts?.Any(acct => acct.TypeId.Equals(482)) != true ? "0" : e.transactStoredValueAccounts?.FirstOrDefault(acct => acct.TypeId.Equals(482))?.Balance.ToString() ?? "0";
                 // Puts the two account types on one line, for example 12.50 and 3.00 give "12.50
                 // (+3.00 bonus)".
-                _facStaffDiningBalance = facculty_staff + " (+" + facculty_staff2 + " bonus)";
+                _facStaffDiningBalance = facultyStaffBalance + " (+" + facultyStaffBonusBalance + " bonus)";
             }
             else
             {
