@@ -61,7 +61,7 @@ namespace EvlaLio.Client.Views.Components.MarketPlace
         List<string> terms = new List<string>();
         string Message = "";
         bool isLoading = true;
-        long? preCancelMealplan = null;
+        long? preCancelActionID = null;
         Mealplan preSwapMealplan = null;
         long? preSwapActionID = null;
         private bool hideConfirmation = true;
@@ -375,10 +375,9 @@ namespace EvlaLio.Client.Views.Components.MarketPlace
             // if user isn't logged in, then redirect to login page
             // the downside here is that the page loads, but no data shows up before the page is redirected to login.
             // only necessary for pages which require authentication. You will get an error that you must be logged on to access data if you don't do this.
-            var IsAuthenticated = await MealplanService.IsAuthenticatedAsync();
             // Checked after the availability checks, so closed or unavailable states take
             // precedence over the login redirect.
-            if (IsAuthenticated == false)
+            if (await MealplanService.IsAuthenticatedAsync() == false)
             {
                 NavigationManager.NavigateTo("/login");
                 return;
@@ -466,7 +465,7 @@ namespace EvlaLio.Client.Views.Components.MarketPlace
         {
             // Remembers which action the cancel modal applies to; CancelMealplan reads it when the
             // user confirms.
-            preCancelMealplan = actionID;
+            preCancelActionID = actionID;
 
         }
         private async void PreSwapMealplan(long? actionID)
@@ -483,12 +482,12 @@ namespace EvlaLio.Client.Views.Components.MarketPlace
         /// </summary>
         private async void CancelMealplan()
         {
-            if (preCancelMealplan == null)
+            if (preCancelActionID == null)
             {
                 return;
             }
 
-            long actionID = preCancelMealplan.Value;
+            long actionID = preCancelActionID.Value;
 
             // The service reports success only with the exact string "ok"; any other text is
             // treated as a failure.
