@@ -5,5 +5,5 @@ namespace EvlaLio.Client.Callbacks;
 public class OrderHistoryChangedEventArgs : EventArgs
 {
     public bool WasInCache { get; set; }
-    public List<PurchasedPlanResponse> termWithMealplans { get; set; } = new();
+    public List<PurchasedPlanResponse> purchasedPlans { get; set; } = new();
 }

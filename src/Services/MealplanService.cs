@@ -108,7 +108,7 @@ public class MealplanService : IMealplanService
                 callback.Invoke(this, new OrderHistoryChangedEventArgs()
                 {
                     WasInCache = isInCache,
-                    termWithMealplans = cachedPurchasedPlanResponse
+                    purchasedPlans = cachedPurchasedPlanResponse
                 });
             }
         }
@@ -136,7 +136,7 @@ public class MealplanService : IMealplanService
                 callback.Invoke(this, new OrderHistoryChangedEventArgs()
                 {
                     WasInCache = isInCache,
-                    termWithMealplans = purchasedPlanResponse
+                    purchasedPlans = purchasedPlanResponse
                 });
             }
             #endregion

@@ -137,7 +137,7 @@ public class RuleTests
         site.State.Cancel(user, 1);
         await mealplans.GetOrderHistoryFromCache((s, e) => calls.Add(e));
         Assert.Equal(3, calls.Count);
-        Assert.True(calls[2].termWithMealplans.Single().IsRemoved);
+        Assert.True(calls[2].purchasedPlans.Single().IsRemoved);
     }
 
     [Fact]

@@ -441,7 +441,7 @@ namespace EvlaLio.Client.Views.Components.MarketPlace
             {
                 // The whole history list is replaced on each event, so every reload from the cache
                 // overwrites what the page shows.
-                actions = e.termWithMealplans;
+                actions = e.purchasedPlans;
 
                 // Term names are distinct and sorted descending as strings, so "Spring" sorts
                 // before "Fall". A null list keeps the previous terms.
