@@ -116,9 +116,7 @@ namespace EvlaLio.Client.Views.Shared
             if (await MealplanService.IsAvailable())
             {
                 gtConfigSettings = await MealplanService.GetNavigationalLinksAsync();
-                var isAuthenticatedAsync = await MealplanService.IsAuthenticatedAsync();
-                // Only an exact true shows the history link; any other result hides it.
-                IsAuthenticated = isAuthenticatedAsync == true ? true : false;
+                IsAuthenticated = await MealplanService.IsAuthenticatedAsync();
                 // A null settings list yields null for every link through ?., which hides that
                 // link. If several settings share a code, the first one wins.
                 mealplanOptionsLink = gtConfigSettings?.FirstOrDefault(c => c.Code.Equals("LINK_MEALPLAN_OPTIONS"));

@@ -116,10 +116,7 @@ namespace EvlaLio.Client.Views.Shared
             if (await MealplanService.IsAvailable())
             {
                 gtConfigSettings = await MealplanService.GetNavigationalLinksAsync();
-                var isAuthenticatedAsync = await MealplanService.IsAuthenticatedAsync();
-                // Anything other than exactly true counts as signed out and hides the history
-                // link.
-                IsAuthenticated = isAuthenticatedAsync == true ? true : false;
+                IsAuthenticated = await MealplanService.IsAuthenticatedAsync();
                 // A null list makes each lookup null via ?., so that link is omitted. With
                 // duplicate codes, only the first match is used.
                 mealplanOptionsLink = gtConfigSettings?.FirstOrDefault(c => c.Code.Equals("LINK_MEALPLAN_OPTIONS"));
