@@ -109,21 +109,21 @@ public class BuzzApiService : IBuzzApiService
         return await response.Content.ReadAsStringAsync();
     }
 
-    public async Task<Models.API.ServiceStatus> GetServiceStatusAsync()
+    public async Task<ServiceStatus> GetServiceStatusAsync()
     {
         try
         {
-            Models.API.ServiceStatus status = new();
+            ServiceStatus status = new();
             // An unrecognised status text leaves status at the enum's default value.
-            Enum.TryParse<Models.API.ServiceStatus>(await _client.GetStringAsync($"/status/buzzapi"), out status);
+            Enum.TryParse<ServiceStatus>(await _client.GetStringAsync($"/status/buzzapi"), out status);
             return status;
         }
         catch (TaskCanceledException) {
-            return Models.API.ServiceStatus.dbNotInitialized;
+            return ServiceStatus.dbNotInitialized;
         }
         catch (Exception)
         {
-            return Models.API.ServiceStatus.Offline;
+            return ServiceStatus.Offline;
         }
     }
 }

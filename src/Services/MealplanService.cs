@@ -27,8 +27,7 @@ public class MealplanService : IMealplanService
         try
         {
             // The result can be null if the body is JSON null.
-            var response = await _client.GetFromJsonAsync<List<TermWithMealplan>>("/api/MarketPlace/Plans");
-            return response;
+            return await _client.GetFromJsonAsync<List<TermWithMealplan>>("/api/MarketPlace/Plans");
         }
         catch (Exception)
         {
@@ -83,8 +82,7 @@ public class MealplanService : IMealplanService
 
     public async Task<List<PurchasedPlanResponse>> GetOrderHistory()
     {
-        var response = await _client.GetFromJsonAsync<List<PurchasedPlanResponse>>("/api/MarketPlace/PurchasedPlans");
-        return response;
+        return await _client.GetFromJsonAsync<List<PurchasedPlanResponse>>("/api/MarketPlace/PurchasedPlans");
     }
 
     /// <summary>
@@ -119,9 +117,9 @@ public class MealplanService : IMealplanService
         if (purchasedPlanResponse != null)
         {
             #region check if there is new data or if it was not in cache
-            // Except compares by the element type's equality; if PurchasedPlanResponse uses
-            // reference equality, deserialized lists always differ and this is always true. Except
-            // also ignores duplicates and order, so lists differing only in those count as equal.
+            // Except compares by the element type's equality; PurchasedPlanResponse is a record, so
+            // that compares values. Except also ignores duplicates and order, so lists differing
+            // only in those count as equal.
             if (
                 cachedPurchasedPlanResponse == null || 
                 (cachedPurchasedPlanResponse != null && purchasedPlanResponse.Except(cachedPurchasedPlanResponse).Any()) || 
@@ -154,7 +152,7 @@ public class MealplanService : IMealplanService
         var response = await _client.PostAsync("/api/MarketPlace/Purchase", content);
 
         if (response.IsSuccessStatusCode)
-            return Tuple.Create((await response.Content.ReadFromJsonAsync<Models.Database.Action>())!.ID, response.ReasonPhrase ?? "");
+            return Tuple.Create((await response.Content.ReadFromJsonAsync<Action>())!.ID, response.ReasonPhrase ?? "");
 
 
         var errorMessage = await response.Content.ReadAsStringAsync();
