@@ -13,11 +13,11 @@ using MarketIndex = EvlaLio.Client.Views.Components.MarketPlace.Index;
 
 namespace EvlaLio.Client.Tests;
 
-/// <summary>One short test a job (J1 to J17 of the plan), through the real components and services.</summary>
+/// <summary>One short test a job, through the real components and services.</summary>
 public class JobTests
 {
     [Fact]
-    public void J01_HomeScreenShowsTheWelcomeSetting()
+    public void HomeScreenShowsTheWelcomeSetting()
     {
         using var site = new Site(null);
         var cut = site.Browser.Render<HomeScreenWelcome>();
@@ -25,7 +25,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J02_MarketplaceShowsMessagesPlansAndBalances()
+    public void MarketplaceShowsMessagesPlansAndBalances()
     {
         using var site = new Site();
         var cut = site.Browser.Render<MarketIndex>();
@@ -41,7 +41,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J03_BuyingAPlanNeedsTheAgreementAndLandsOnTheHistory()
+    public void BuyingAPlanNeedsTheAgreementAndLandsOnTheHistory()
     {
         using var site = new Site();
         var cut = site.Browser.Render<AvailiablePlans>();
@@ -57,7 +57,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J04_BalancesShowEveryAccountAndTheMeals()
+    public void BalancesShowEveryAccountAndTheMeals()
     {
         using var site = new Site();
         var cut = site.Browser.Render<BalanceDashboard>();
@@ -71,7 +71,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J05_OnlyTheEnabledBannerShows()
+    public void OnlyTheEnabledBannerShows()
     {
         using var site = new Site(null);
         var first = site.Browser.Render<BannerMessage>(p => p.Add(b => b.PageBannerNumber, 1));
@@ -82,7 +82,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J06_FacultyStaffMessageShowsItsSetting()
+    public void FacultyStaffMessageShowsItsSetting()
     {
         using var site = new Site(null);
         var cut = site.Browser.Render<FacultyStaffMessage>();
@@ -90,7 +90,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J07_HistoryShowsThePurchaseItsConfirmationAndSupport()
+    public void HistoryShowsThePurchaseItsConfirmationAndSupport()
     {
         using var site = new Site();
         site.Open("/marketplace/history?id=1");
@@ -108,7 +108,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J07_APurchaseWithoutATermShowsWithoutTheTerm()
+    public void APurchaseWithoutATermShowsWithoutTheTerm()
     {
         using var site = new Site();
         site.State.Buy(site.User("gburdell3"), "202702", 2);
@@ -125,7 +125,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J08_CancelRefundsThePurchase()
+    public void CancelRefundsThePurchase()
     {
         using var site = new Site();
         var cut = site.HistoryAfterBuying();
@@ -140,7 +140,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J09_SwapNamesTheOptionAndSwaps()
+    public void SwapNamesTheOptionAndSwaps()
     {
         using var site = new Site();
         var cut = site.HistoryAfterBuying();
@@ -155,7 +155,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J10_ClosedPageShowsItsMessage()
+    public void ClosedPageShowsItsMessage()
     {
         using var site = new Site(null);
         var cut = site.Browser.Render<ClosedMessage>();
@@ -163,7 +163,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J11_MenusShowTheLinks()
+    public void MenusShowTheLinks()
     {
         using var site = new Site();
         var desktop = site.Browser.Render<NavLinks>();
@@ -180,7 +180,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J12_ImpersonationWarningShowsForTheImpersonatingUser()
+    public void ImpersonationWarningShowsForTheImpersonatingUser()
     {
         using var site = new Site("admin1");
         var cut = site.Browser.Render<ImpersonationWarning>();
@@ -189,7 +189,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J13_AboutShowsThePrivacyNotice()
+    public void AboutShowsThePrivacyNotice()
     {
         using var site = new Site(null);
         var cut = site.Browser.Render<AppPrivacyNotice>();
@@ -197,7 +197,7 @@ public class JobTests
     }
 
     [Fact]
-    public async Task J14_SignInAndSignOutGoThroughTheServer()
+    public async Task SignInAndSignOutGoThroughTheServer()
     {
         using var site = new Site(null);
         var mealplans = site.Browser.Services.GetRequiredService<IMealplanService>();
@@ -213,7 +213,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J15_AnOfflineSystemLeadsToTheUnavailablePage()
+    public void AnOfflineSystemLeadsToTheUnavailablePage()
     {
         using var site = new Site();
         site.State.Statuses["mealplan-db"] = "Offline";
@@ -223,7 +223,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J16_CachedPlansShowFirstThenTheServersAreCached()
+    public void CachedPlansShowFirstThenTheServersAreCached()
     {
         using var site = new Site(null);
         var earlierVisit = JsonSerializer.Serialize(site.State.Plans());
@@ -243,7 +243,7 @@ public class JobTests
     }
 
     [Fact]
-    public async Task J17_BuzzApiCallsAreAnswered()
+    public async Task BuzzApiCallsAreAnswered()
     {
         using var site = new Site();
         var buzzApi = site.Browser.Services.GetRequiredService<IBuzzApiService>();
